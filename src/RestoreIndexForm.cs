@@ -15,7 +15,6 @@ using System.Drawing.Imaging;
 using System.Reflection;
 using System.Xml;
 using System.Runtime.InteropServices;
-using Connectivity.Library.Common.Logger;
 using System.Xml.Xsl;
 using System.Xml.XPath;
 
