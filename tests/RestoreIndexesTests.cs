@@ -42,6 +42,16 @@ public class RestoreIndexesTests : IDisposable
         prompt.Dispose();
     }
 
+    [Fact]
+    public void PromptLaterRunsNothing()
+    {
+        string before = File.ReadAllText(m_store);
+        Timer prompt = WhenShown<PreRestoreForm>(form => Press(form, "btnLater"));
+        Assert.True(new RestoreIndexes().DoRestore(new SecurityContext(m_store)));
+        Assert.False(prompt.Enabled, "the prompt was not shown");
+        Assert.Equal(before, File.ReadAllText(m_store));
+    }
+
     /// <summary>
     /// Acts on the first visible window of that type, once, from the message loop of the dialog
     /// that the code under test opens. The timer stays enabled when no such window shows.
@@ -63,6 +73,11 @@ public class RestoreIndexesTests : IDisposable
         };
         timer.Start();
         return timer;
+    }
+
+    static void Press(Form form, string button)
+    {
+        ((Button)form.Controls[button]).PerformClick();
     }
 
     XmlDocument Load()
