@@ -43,13 +43,72 @@ public class RestoreIndexesTests : IDisposable
     }
 
     [Fact]
-    public void PromptLaterRunsNothing()
+    public void PromptLaterRunsNothingAndRestoreNowRestores()
     {
         string before = File.ReadAllText(m_store);
         Timer prompt = WhenShown<PreRestoreForm>(form => Press(form, "btnLater"));
         Assert.True(new RestoreIndexes().DoRestore(new SecurityContext(m_store)));
         Assert.False(prompt.Enabled, "the prompt was not shown");
         Assert.Equal(before, File.ReadAllText(m_store));
+
+        WhenShown<PreRestoreForm>(form => Press(form, "btnNow"));
+        Assert.True(new RestoreIndexes().DoRestore(new SecurityContext(m_store)));
+        Assert.Equal("true", Library(Load()).GetAttribute("IndexRestored"));
+    }
+
+    [Fact]
+    public void RestoreIndexesPlainFamilyAndLeavesTheOthers()
+    {
+        XmlDocument before = Load();
+        RestoreIndexesForm form = NewRestoreForm();
+        form.ShowDialog();
+
+        Assert.Equal(new object[] { "Library: User Fasteners", "Families: 3", "1.Hex Bolt:......OK",
+            "2.Plain Washer:......OK", "3.Hex Nut:......Failed" }, ListLines(form));
+        XmlDocument after = Load();
+        Assert.Equal("true", Library(after).GetAttribute("IndexRestored"));
+        XmlElement bolt = Family(after, 0);
+        Assert.Contains("Hexagon", Packet(bolt, "FamilyIndex").InnerXml);
+        Assert.Equal("Fasteners/Bolts", ((XmlElement)Packet(bolt, "FamilyIndex").FirstChild).GetAttribute("Category"));
+        Assert.NotNull(Packet(bolt, "FamilyIndexRestored"));
+        Assert.Equal(Family(before, 1).OuterXml, Family(after, 1).OuterXml);
+        Assert.Equal(Family(before, 2).OuterXml, Family(after, 2).OuterXml);
+    }
+
+    [Fact]
+    public void CancelStopsAfterTheCurrentFamilyAndLeavesTheLibraryUnmarked()
+    {
+        // Raised before the run: nothing is listed or touched, and the window still closes.
+        string before = File.ReadAllText(m_store);
+        RestoreIndexesForm form = NewRestoreForm();
+        form.Canceled = true;
+        form.ShowDialog();
+        Assert.Empty(ListLines(form));
+        Assert.Equal(before, File.ReadAllText(m_store));
+
+        // Raised once the first family is listed, by the title-bar close (Mono queues it, so the
+        // test lets it through at once) or the Cancel button: no other family is visited.
+        Assert.Equal(3, CancelAtFirstFamily(f => { f.Close(); Application.DoEvents(); }).Length);
+        Assert.Equal(3, CancelAtFirstFamily(f => Press(f, "btnCancel")).Length);
+        XmlDocument after = Load();
+        Assert.NotNull(Packet(Family(after, 0), "FamilyIndexRestored"));
+        Assert.Equal("false", Library(after).GetAttribute("IndexRestored"));
+    }
+
+    object[] CancelAtFirstFamily(Action<Form> cancel)
+    {
+        RestoreIndexesForm form = NewRestoreForm();
+        ListBox list = (ListBox)form.Controls["listBox1"];
+        list.SelectedIndexChanged += (s, e) => { if (list.Items.Count == 3) cancel(form); };
+        form.ShowDialog();
+        return ListLines(form);
+    }
+
+    RestoreIndexesForm NewRestoreForm()
+    {
+        SecurityContext sc = new SecurityContext(m_store);
+        return new RestoreIndexesForm(new System.Collections.Generic.List<CCServerProxies.Content.LibraryInfo> {
+            CCServerProxies.Content.ContentServiceMethods.GetLibraryInfo(sc, "UserFasteners") }, sc);
     }
 
     /// <summary>
@@ -80,10 +139,33 @@ public class RestoreIndexesTests : IDisposable
         ((Button)form.Controls[button]).PerformClick();
     }
 
+    static object[] ListLines(Form form)
+    {
+        ListBox list = (ListBox)form.Controls["listBox1"];
+        object[] lines = new object[list.Items.Count];
+        list.Items.CopyTo(lines, 0);
+        return lines;
+    }
+
     XmlDocument Load()
     {
         XmlDocument store = new XmlDocument();
         store.Load(m_store);
         return store;
+    }
+
+    static XmlElement Library(XmlDocument store)
+    {
+        return (XmlElement)store.SelectSingleNode("//Library[@Name='UserFasteners']");
+    }
+
+    static XmlElement Family(XmlDocument store, int index)
+    {
+        return (XmlElement)Library(store).SelectNodes("Object")[index];
+    }
+
+    static XmlElement Packet(XmlElement family, string aspect)
+    {
+        return (XmlElement)family.SelectSingleNode("ObjectType/Packet[@Aspect='" + aspect + "']");
     }
 }
