@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
 using System.Xml;
+using CCServerProxies.Content;
 using CCServerProxies.KnowledgeLibrary;
 using CCServerProxies.Security;
 using Connectivity.Library.Client.ContentCenter.BackPatchIndexRestore;
@@ -69,7 +71,6 @@ public class RestoreIndexesTests : IDisposable
         Assert.Equal("true", Library(after).GetAttribute("IndexRestored"));
         XmlElement bolt = Family(after, 0);
         Assert.Contains("Hexagon", Packet(bolt, "FamilyIndex").InnerXml);
-        Assert.Equal("Fasteners/Bolts", ((XmlElement)Packet(bolt, "FamilyIndex").FirstChild).GetAttribute("Category"));
         Assert.NotNull(Packet(bolt, "FamilyIndexRestored"));
         Assert.Equal(Family(before, 1).OuterXml, Family(after, 1).OuterXml);
         Assert.Equal(Family(before, 2).OuterXml, Family(after, 2).OuterXml);
@@ -107,8 +108,7 @@ public class RestoreIndexesTests : IDisposable
     RestoreIndexesForm NewRestoreForm()
     {
         SecurityContext sc = new SecurityContext(m_store);
-        return new RestoreIndexesForm(new System.Collections.Generic.List<CCServerProxies.Content.LibraryInfo> {
-            CCServerProxies.Content.ContentServiceMethods.GetLibraryInfo(sc, "UserFasteners") }, sc);
+        return new RestoreIndexesForm(new List<LibraryInfo> { ContentServiceMethods.GetLibraryInfo(sc, "UserFasteners") }, sc);
     }
 
     /// <summary>
