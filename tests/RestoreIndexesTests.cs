@@ -36,7 +36,7 @@ public class RestoreIndexesTests : IDisposable
 
         // The library of the other partition still needs restoring and is left alone.
         XmlDocument store = Load();
-        ((XmlElement)store.SelectSingleNode("//Library[@Name='UserFasteners']")).SetAttribute("IndexRestored", "true");
+        Library(store).SetAttribute("IndexRestored", "true");
         store.Save(m_store);
         Timer prompt = WhenShown<PreRestoreForm>(form => form.Close());
         Assert.True(new RestoreIndexes().DoRestore(new SecurityContext(m_store)));
