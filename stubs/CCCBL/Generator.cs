@@ -25,7 +25,10 @@ namespace ManagedIndexer
             foreach (XmlElement candidate in tocDoc.GetElementsByTagName("Family"))
             {
                 if (string.Equals(candidate.GetAttribute("InternalName"), internalName, StringComparison.OrdinalIgnoreCase))
+                {
                     entry = candidate;
+                    break;
+                }
             }
             if (entry == null)
                 return string.Empty;
