@@ -462,24 +462,29 @@ namespace Connectivity.Library.Client.ContentCenter.BackPatchIndexRestore
                 // This reference is added here and released after the call, so the two must stay
                 // paired.
                 IntPtr pUnk = Marshal.GetIUnknownForObject(InvAppWrapper.Application);
-                
-                Assembly indexerAssembly = Assembly.Load("CCCBL");
-                Type generatorType = indexerAssembly.GetType("ManagedIndexer.Generator");
+                try
+                {
+                    Assembly indexerAssembly = Assembly.Load("CCCBL");
+                    Type generatorType = indexerAssembly.GetType("ManagedIndexer.Generator");
 
-                Type[] pts = new Type[3];
-                pts[0] = Type.GetType("System.String");
-                pts[1] = Type.GetType("System.String");
-                // pUnk.GetType() is IntPtr, so this selects Generate(string, string, IntPtr).
-                pts[2] = pUnk.GetType();
-                object[] pars = new Object[3];
-                pars[0] = tempNewFamilyXML;
-                pars[1] = toc;
-                pars[2] = pUnk;
-                
-                MethodInfo method = generatorType.GetMethod("Generate",pts);
-                // Generate is static, hence the null target.
-                indexingPayload = (string)method.Invoke(null, pars);
-                Marshal.Release(pUnk);
+                    Type[] pts = new Type[3];
+                    pts[0] = Type.GetType("System.String");
+                    pts[1] = Type.GetType("System.String");
+                    // pUnk.GetType() is IntPtr, so this selects Generate(string, string, IntPtr).
+                    pts[2] = pUnk.GetType();
+                    object[] pars = new Object[3];
+                    pars[0] = tempNewFamilyXML;
+                    pars[1] = toc;
+                    pars[2] = pUnk;
+
+                    MethodInfo method = generatorType.GetMethod("Generate",pts);
+                    // Generate is static, hence the null target.
+                    indexingPayload = (string)method.Invoke(null, pars);
+                }
+                finally
+                {
+                    Marshal.Release(pUnk);
+                }
 
                 if (!string.IsNullOrEmpty(indexingPayload))
                 {
