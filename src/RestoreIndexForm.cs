@@ -63,9 +63,9 @@ namespace Connectivity.Library.Client.ContentCenter.BackPatchIndexRestore
         private void RestoreIndexesForm_Load(object sender, EventArgs e)
         {
             // Runs the restore on a thread-pool thread so the window keeps painting. RestoreDone
-            // is called on that thread when the work ends.
+            // is called on that thread when the work ends, with the invoker as its state.
             MethodInvoker methodInvoker = new MethodInvoker(RestoreFamilyIndexes);
-            methodInvoker.BeginInvoke(new AsyncCallback(RestoreDone), null);
+            methodInvoker.BeginInvoke(new AsyncCallback(RestoreDone), methodInvoker);
         }
 
         private void RestoreFamilyIndexes()
@@ -89,7 +89,8 @@ namespace Connectivity.Library.Client.ContentCenter.BackPatchIndexRestore
         
         /// <summary>
         /// The callback arrives on the pool thread, so closing is marshalled to the UI thread.
-        /// m_formClosing is set before Close so that FormClosing lets it through.
+        /// m_formClosing is set before Close so that FormClosing lets it through. If the worker
+        /// threw, EndInvoke rethrows it here and the window closes with Abort.
         /// </summary>
         void RestoreDone(IAsyncResult result)
         {
@@ -99,6 +100,14 @@ namespace Connectivity.Library.Client.ContentCenter.BackPatchIndexRestore
                 return;
             }
             m_formClosing = true;
+            try
+            {
+                ((MethodInvoker)result.AsyncState).EndInvoke(result);
+            }
+            catch (System.Exception)
+            {
+                this.DialogResult = DialogResult.Abort;
+            }
             this.Close();
         }
 

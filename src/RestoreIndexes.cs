@@ -22,8 +22,8 @@ namespace Connectivity.Library.Client.ContentCenter.BackPatchIndexRestore
         }
 
         /// <summary>
-        /// False for a null context or any error while scanning. True otherwise, including when
-        /// nothing needs restoring or the user declines.
+        /// False for a null context, any error while scanning, or a restore that ended on an error.
+        /// True otherwise, including when nothing needs restoring or the user declines.
         /// </summary>
         public bool DoRestore(SecurityContext sc) 
         {
@@ -62,11 +62,17 @@ namespace Connectivity.Library.Client.ContentCenter.BackPatchIndexRestore
         {
             if (libInfos.Count == 0)
                 return true;
-            PreRestoreForm preForm = new PreRestoreForm();
-            if (preForm.ShowDialog() == DialogResult.Yes)
+            using (PreRestoreForm preForm = new PreRestoreForm())
             {
-                RestoreIndexesForm restoreForm = new RestoreIndexesForm(libInfos, m_sc);
-                restoreForm.ShowDialog();
+                if (preForm.ShowDialog() == DialogResult.Yes)
+                {
+                    using (RestoreIndexesForm restoreForm = new RestoreIndexesForm(libInfos, m_sc))
+                    {
+                        // The progress window closes with Abort when the worker threw.
+                        if (restoreForm.ShowDialog() == DialogResult.Abort)
+                            return false;
+                    }
+                }
             }
             return true;
         }

@@ -61,7 +61,19 @@ public class RestoreIndexesTests : IDisposable
     [Fact]
     public void RestoreIndexesPlainFamilyAndLeavesTheOthers()
     {
+        // A throw in the worker, here from marking a library that the server cannot save, ends
+        // the run as failed.
         XmlDocument before = Load();
+        WhenShown<PreRestoreForm>(prompt =>
+        {
+            File.Delete(m_store);
+            Directory.CreateDirectory(m_store);
+            Press(prompt, "btnNow");
+        });
+        Assert.False(new RestoreIndexes().DoRestore(new SecurityContext(m_store)));
+        Directory.Delete(m_store);
+        before.Save(m_store);
+
         RestoreIndexesForm form = NewRestoreForm();
         form.ShowDialog();
 
