@@ -26,8 +26,7 @@ namespace Connectivity.Library.Client.ContentCenter.BackPatchIndexRestore
 
             FontUtil.SetControlFont(this, InvAppWrapper.CurrentFont);
             this.pictureBox1.Visible = true;
-            Image img = null;
-            img = SystemIcons.Question.ToBitmap();
+            Image img = SystemIcons.Question.ToBitmap();
             if (img != null)
                 this.pictureBox1.Image = img;
         }
@@ -80,8 +79,7 @@ namespace Connectivity.Library.Client.ContentCenter.BackPatchIndexRestore
                 string fullPath = Path.Combine(System.Windows.Forms.Application.StartupPath, DownloadLink_FILENAME);
                 using (StreamReader sr = new StreamReader(fullPath))
                 {
-                    string link = sr.ReadLine();
-                    return link;
+                    return sr.ReadLine();
                 }
 
             }

@@ -465,7 +465,6 @@ namespace Connectivity.Library.Client.ContentCenter.BackPatchIndexRestore
                 XmlDocument newFamilyXML;
                 if (!GetNewFamilyXML(package, out newFamilyXML))
                     return false;
-                string tempNewFamilyXML = newFamilyXML.OuterXml;
 
                 string indexingPayload = null;
                 // This reference is added here and released after the call, so the two must stay
@@ -482,7 +481,7 @@ namespace Connectivity.Library.Client.ContentCenter.BackPatchIndexRestore
                     // pUnk.GetType() is IntPtr, so this selects Generate(string, string, IntPtr).
                     pts[2] = pUnk.GetType();
                     object[] pars = new Object[3];
-                    pars[0] = tempNewFamilyXML;
+                    pars[0] = newFamilyXML.OuterXml;
                     pars[1] = toc;
                     pars[2] = pUnk;
 
